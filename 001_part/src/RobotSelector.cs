@@ -1,0 +1,19 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class RobotSelector : MonoBehaviour
+{
+	/// <summary>
+	/// Set by OfficeMenu.AddTeamMemberToPanel so a team button knows which robot it selects.
+	/// </summary>
+	public GameObject robot;
+
+	public new virtual void Start()
+	{
+	}
+
+	public new virtual void Update()
+	{
+	}
+}
