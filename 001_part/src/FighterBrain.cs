@@ -49,7 +49,7 @@ public class FighterBrain : RobotController
         this.worldModel = new UnityScript.Lang.Array();
     }
     
-    public override void Start()
+    public virtual void Start()
     {
         UnityEngine.Debug.Log("brain reset");
         // Exploration starts at zero, so the brain's own choice is always used unless exploration
@@ -65,11 +65,11 @@ public class FighterBrain : RobotController
         currentOutputVector = MakeRandomTargets();
     }
     
-    public override void Update()
+    public virtual void Update()
     {
     }
     
-    public override void FixedUpdate()
+    public virtual void FixedUpdate()
     {
         // The reward builds up every physics step as negative distance to the centre and is spent
         // once per maxTime window.
@@ -99,7 +99,7 @@ public class FighterBrain : RobotController
         this.PerformActions(currentOutputVector);
     }
     
-    public override void PerformActions(object movements)
+    public virtual void PerformActions(object movements)
     {
         Vector3 dir = new Vector3(Convert.ToSingle(Boo.Lang.Runtime.RuntimeServices.GetSlice(movements, string.Empty, new object[] {0})), 0, Convert.ToSingle(Boo.Lang.Runtime.RuntimeServices.GetSlice(movements, string.Empty, new object[] {1})));
         ((Component)myCenter).rigidbody.AddForce((dir * speed));
@@ -112,7 +112,7 @@ public class FighterBrain : RobotController
         ChangeReward(-target.magnitude / this.ARENAMAX * Time.deltaTime);
     }
     
-    public override double[] GetBrainInputs()
+    public virtual double[] GetBrainInputs()
     {
         Vector3 target = new Vector3(0, 0, 0) - myCenter.position;
         Vector3 velocity = ((Component)myCenter).rigidbody.velocity;
@@ -133,7 +133,7 @@ public class FighterBrain : RobotController
         return allInputs;
     }
     
-    public override object ActivateBrain(object inputVector)
+    public virtual object ActivateBrain(object inputVector)
     {
         object output = null;
         if ((UnityEngine.Random.Range(0f, 1f) > exploration))
@@ -149,7 +149,7 @@ public class FighterBrain : RobotController
         return output;
     }
     
-    public override void TDCriticLearn(object inputVector, object outputVector)
+    public virtual void TDCriticLearn(object inputVector, object outputVector)
     {
         double[] @in = combineInputOutput(inputVector, outputVector);
         // The critic is trained straight towards the reward of the window that just ended, with no
@@ -159,14 +159,14 @@ public class FighterBrain : RobotController
         critic.learn(new float[] {target}, 1f);
     }
     
-    public override void TeachBrain(object inputVector)
+    public virtual void TeachBrain(object inputVector)
     {
         object outputVector = bestOutputCritic(inputVector);
         brain.activate(inputVector);
         brain.learn(outputVector, 0.5f);
     }
     
-    public override object bestOutputCritic(object inputVector)
+    public virtual object bestOutputCritic(object inputVector)
     {
         int rewardsLookahead = 45;
         object best = null;
@@ -196,7 +196,7 @@ public class FighterBrain : RobotController
         return best;
     }
     
-    public override double[] combineInputOutput(object inputVector, object outputVector)
+    public virtual double[] combineInputOutput(object inputVector, object outputVector)
     {
         double[] output = new double[(brainInputSize + brainOutputSize)];
         for (int i = 0; (i < this.brainInputSize); i++)
@@ -210,7 +210,7 @@ public class FighterBrain : RobotController
         return output;
     }
     
-    public override double[] MakeRandomTargets()
+    public virtual double[] MakeRandomTargets()
     {
         double[] targets = new double[brainOutputSize];
         for (int i = 0; (i < brainOutputSize); i++)
@@ -220,7 +220,7 @@ public class FighterBrain : RobotController
         return targets;
     }
     
-    public override UnityScript.Lang.Array getCornerVectors(object vectorSize)
+    public virtual UnityScript.Lang.Array getCornerVectors(object vectorSize)
     {
         UnityScript.Lang.Array vectors = new UnityScript.Lang.Array();
         // This counts in base 2 over the values -1 and +1, with index 0 changing fastest, and
@@ -247,12 +247,12 @@ public class FighterBrain : RobotController
         }
     }
     
-    public override void ChangeReward(object rewardAmount)
+    public virtual void ChangeReward(object rewardAmount)
     {
         reward = reward + System.Convert.ToSingle(rewardAmount);
     }
     
-    public override void stageReset()
+    public virtual void stageReset()
     {
         this.reward = this.defaultReward;
         this.worldModel = new UnityScript.Lang.Array();
@@ -261,7 +261,7 @@ public class FighterBrain : RobotController
         this.timeElapsed = (this.maxTime + 1);
     }
     
-    public override float getDelayedReward()
+    public virtual float getDelayedReward()
     {
         int framesBack = (this.delaySize - 1);
         float reward = 0;
@@ -275,7 +275,7 @@ public class FighterBrain : RobotController
         return (reward / this.delaySize);
     }
     
-    public override void LearnModel(object inputVector, object outputVector)
+    public virtual void LearnModel(object inputVector, object outputVector)
     {
         WorldModelPoint point = new WorldModelPoint(inputVector, outputVector, reward);
         this.worldModel.push(point);
@@ -286,12 +286,12 @@ public class FighterBrain : RobotController
             object pointToLearn = this.worldModel[(this.worldModel.length - this.delaySize)];
             double[] @in = combineInputOutput(UnityScript.Lang.UnityRuntimeServices.GetProperty(pointToLearn, "inputVector"), UnityScript.Lang.UnityRuntimeServices.GetProperty(pointToLearn, "outputVector"));
             float expectedReward = getDelayedReward();
-            UnityScript.Lang.UnityRuntimeServices.Invoke(critic, "update", new object[] {@in}, typeof(MonoBehaviour));
-            UnityScript.Lang.UnityRuntimeServices.Invoke(critic, "backPropagate", new object[] {new float[] {expectedReward}, 0.5f}, typeof(MonoBehaviour));
+            UnityScript.Lang.UnityRuntimeServices.Invoke(critic, "activate", new object[] {@in}, typeof(MonoBehaviour));
+            UnityScript.Lang.UnityRuntimeServices.Invoke(critic, "learn", new object[] {new float[] {expectedReward}, 0.5f}, typeof(MonoBehaviour));
         }
     }
     
-    public override object BestOutputNearestNeighbor(object inputVector)
+    public virtual object BestOutputNearestNeighbor(object inputVector)
     {
         double dist;
         WorldModelPoint best = null;

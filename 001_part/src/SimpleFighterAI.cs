@@ -27,7 +27,7 @@ public class SimpleFighterAI : RobotController
 		this.INITIALTARGETDISTANCE = 1.4f;
 	}
 	
-	public override void Start()
+	public virtual void Start()
 	{
 	}
 	
@@ -46,12 +46,12 @@ public class SimpleFighterAI : RobotController
 		this.targetDistance = this.INITIALTARGETDISTANCE * scalingFactor;
 	}
 	
-	public override void OnDisable()
+	public virtual void OnDisable()
 	{
 		this.attackHand = null;
 	}
 	
-	public override void FixedUpdate()
+	public virtual void FixedUpdate()
 	{
 		// Inside FixedUpdate Unity's deltaTime returns the fixed step, so the timer counts physics
 		// time.
@@ -63,7 +63,7 @@ public class SimpleFighterAI : RobotController
 	/// Outside targetDistance the core heads straight at the rival. Inside it, it is pushed away
 	/// with strength d²/|v|, which grows as the gap shrinks: d = 1.4 and a gap of 0.7 gives 2.8.
 	/// </summary>
-	public override object GetCoreMovement()
+	public virtual object GetCoreMovement()
 	{
 		object result = null;
 		Vector3 vector = this.opponentCenter.position - this.myCenter.position;
@@ -79,7 +79,7 @@ public class SimpleFighterAI : RobotController
 	}
 	
 	[DuckTyped]
-	public override object GetRandomOpponentPart()
+	public virtual object GetRandomOpponentPart()
 	{
 		// Keeps drawing until a part has a FighterPart that does not ignore damage, so the rival
 		// needs at least one such part.
@@ -101,7 +101,7 @@ public class SimpleFighterAI : RobotController
 		return result;
 	}
 	
-	public override Vector3 GetAttackMovement(object attackHand)
+	public virtual Vector3 GetAttackMovement(object attackHand)
 	{
 		object randomOpponentPart = this.GetRandomOpponentPart();
 		Vector3 partPosition = (Vector3)UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(randomOpponentPart, "transform"), "position");
@@ -110,7 +110,7 @@ public class SimpleFighterAI : RobotController
 		return (partPosition - handPosition).normalized * 1.732f;
 	}
 	
-	public override void PerformActions()
+	public virtual void PerformActions()
 	{
 		object coreMovement = this.GetCoreMovement();
 		// A new strike resets the timer, so the else branch cannot clear the hand in the same
