@@ -19,6 +19,11 @@ public static class Program
 				Console.WriteLine("lines: click METHOD, select N, focus N, key AXIS VALUE, run N, scene NAME, quit");
 				continue;
 			}
+			catch (System.Reflection.TargetInvocationException e)
+			{
+				// As in Unity, a button's exception is logged and the game goes on.
+				Console.Error.WriteLine(e.InnerException);
+			}
 			if (!UnityEngine.Engine.quitRequested)
 			{
 				Console.WriteLine(Host.Screen());

@@ -101,7 +101,6 @@ public static class Scenes
 		GameObject robot = Make(name, null);
 		robot.tag = "fighter";
 		robot.transform.position = position;
-		GameObject body = null;
 		foreach ((string part, string tag, float x, float z, float mass, float radius) in new[]
 		{
 			("RightHand", "fighterRightHand", 0.75f, 0.55f, 0.3f, 0.25f),
@@ -117,13 +116,12 @@ public static class Scenes
 			piece.GetComponent<SphereCollider>().radius = radius;
 			piece.GetComponent<MeshRenderer>().sharedMaterial = robotBody;
 			RuntimeServices.SetProperty(piece.GetComponent(partScript), "initialMass", mass);
-			body ??= part == "Body" ? piece : null;
 		}
 		// The 002 prototype's hands move free of the body.
 		foreach (int hand in partScript == typeof(global::FighterPart) ? new[] { 0, 2 } : new int[0])
 		{
 			SpringJoint joint = robot.transform.GetChild(hand).gameObject.AddComponent<SpringJoint>();
-			joint.connectedBody = body.rigidbody;
+			joint.connectedBody = robot.transform.GetChild(1).rigidbody;
 			joint.spring = 40f;
 			joint.damper = 2f;
 		}

@@ -157,12 +157,6 @@ namespace Boo.Lang.Runtime
 			{
 				return Convert.ChangeType(value, toType);
 			}
-			MethodInfo conversion = toType.GetMethods(BindingFlags.Public | BindingFlags.Static).Concat(value.GetType().GetMethods(BindingFlags.Public | BindingFlags.Static))
-				.FirstOrDefault(m => (m.Name == "op_Implicit" || m.Name == "op_Explicit") && m.ReturnType == toType && m.GetParameters()[0].ParameterType.IsInstanceOfType(value));
-			if (conversion != null)
-			{
-				return conversion.Invoke(null, new[] { value });
-			}
 			throw new InvalidCastException($"Cannot cast {value.GetType()} to {toType}");
 		}
 
@@ -170,13 +164,7 @@ namespace Boo.Lang.Runtime
 		public static object GetSlice(object target, string name, object[] args)
 		{
 			object container = string.IsNullOrEmpty(name) ? target : GetMember(target, name);
-			switch (container)
-			{
-			case IDictionary dictionary: return dictionary[args[0]];
-			case IList list: return list[Convert.ToInt32(args[0])];
-			}
-			PropertyInfo indexer = container.GetType().GetProperty("Item");
-			return indexer.GetValue(container, args);
+			return container is IDictionary dictionary ? dictionary[args[0]] : ((IList)container)[Convert.ToInt32(args[0])];
 		}
 
 		/// <summary>Writes the last argument into target[args[0]], or target.name[args[0]].</summary>
@@ -192,11 +180,8 @@ namespace Boo.Lang.Runtime
 			case System.Array array:
 				array.SetValue(Coerce(value, array.GetType().GetElementType()), Convert.ToInt32(args[0]));
 				break;
-			case IList list:
-				list[Convert.ToInt32(args[0])] = value;
-				break;
 			default:
-				container.GetType().GetProperty("Item").SetValue(container, value, args.Take(args.Length - 1).ToArray());
+				((IList)container)[Convert.ToInt32(args[0])] = value;
 				break;
 			}
 			return value;

@@ -42,7 +42,7 @@ namespace UnityEngine
 			new[] { root }.Concat(root.transform.children.ToList().SelectMany(c => Hierarchy(c.gameObject)));
 
 		/// <summary>Runs build with messages held back, then wakes what it made, as a scene load does.</summary>
-		public static void Build(Action build)
+		static void Build(Action build)
 		{
 			int first = objects.Count;
 			building = true;
@@ -108,7 +108,8 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				// As in Unity, a script's exception is logged and the frame goes on.
+				Debug.Log(e.InnerException);
 			}
 		}
 
@@ -247,7 +248,7 @@ namespace UnityEngine
 
 		static void CopyFields(Object source, Object target, Dictionary<Object, Object> map)
 		{
-			foreach (FieldInfo field in source.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => !f.IsNotSerialized && !f.IsInitOnly && Serialized(f.FieldType)))
+			foreach (FieldInfo field in source.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && Serialized(f.FieldType)))
 			{
 				object value = field.GetValue(source);
 				if (value is System.Array array)

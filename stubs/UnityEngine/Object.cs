@@ -31,8 +31,6 @@ namespace UnityEngine
 
 		public override int GetHashCode() => instanceId;
 
-		public override string ToString() => $"{name} ({GetType().Name})";
-
 		public static Object Instantiate(Object original) => Engine.Clone(original, null, null);
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, rotation);
@@ -65,10 +63,6 @@ namespace UnityEngine
 		internal bool activeSelf = true;
 		internal bool inScene = true;
 		internal bool keepOnLoad;
-
-		public GameObject() : this("New Game Object")
-		{
-		}
 
 		/// <summary>A RectTransform among the components becomes the object's transform.</summary>
 		public GameObject(string name, params Type[] components)

@@ -69,8 +69,6 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Rigidbody rigidbody { get; internal set; }
-		public Collider collider { get; internal set; }
-		public Transform transform => gameObject.transform;
 	}
 
 	public static class Physics
@@ -136,7 +134,7 @@ namespace UnityEngine
 		{
 			foreach ((SphereCollider self, SphereCollider other) in new[] { (a, b), (b, a) })
 			{
-				Collision collision = new Collision { gameObject = other.gameObject, rigidbody = other.rigidbody, collider = other };
+				Collision collision = new Collision { gameObject = other.gameObject, rigidbody = other.rigidbody };
 				foreach (MonoBehaviour behaviour in self.gameObject.components.OfType<MonoBehaviour>().Where(m => m.live).ToList())
 				{
 					Engine.Send(behaviour, message, collision);

@@ -24,8 +24,6 @@ namespace UnityScript.Lang
 			}
 		}
 
-		public static implicit operator Array(System.Array items) => new Array(items);
-
 		public int length => Count;
 
 		public int push(object value) => Add(value) + 1;
