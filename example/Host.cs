@@ -52,7 +52,7 @@ public static class Host
 			Focus(int.Parse(argument));
 			break;
 		case "key":
-			Engine.SetAxis(argument, float.Parse(words[2], CultureInfo.InvariantCulture));
+			Engine.SetAxis(argument, float.Parse(words.ElementAtOrDefault(2), CultureInfo.InvariantCulture));
 			break;
 		case "run":
 			Frames(int.Parse(argument));
