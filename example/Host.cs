@@ -96,17 +96,18 @@ public static class Host
 		{
 			throw new ArgumentException("no team button " + n);
 		}
-		for (int i = 0; i < panel.childCount; i++)
-		{
-			panel.GetChild(i).GetComponent<Toggle>().isOn = i == n;
-		}
+		TurnOn(panel, n);
 		office.SelectTeamMember(panel.GetChild(n).gameObject);
 	}
 
 	/// <summary>Turns training-focus toggle n on and the others off; -1 turns all off.</summary>
 	static void Focus(int n)
 	{
-		Transform panel = Office().trainingFocusPanel.transform;
+		TurnOn(Office().trainingFocusPanel.transform, n);
+	}
+
+	static void TurnOn(Transform panel, int n)
+	{
 		for (int i = 0; i < panel.childCount; i++)
 		{
 			panel.GetChild(i).GetComponent<Toggle>().isOn = i == n;

@@ -1,5 +1,6 @@
 extern alias Prototype;
 using System;
+using System.Linq;
 using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityEngine.UI;
@@ -202,12 +203,9 @@ public static class Scenes
 	/// <summary>The root's kinematic Rigidbody makes ResetStage record it and reset its brain.</summary>
 	static GameObject TrainingRobot(string name, float x, params Type[] scripts)
 	{
-		GameObject robot = Robot(name, new Vector3(x, 0.5f, 0f), typeof(global::FighterPart), typeof(UpRight), typeof(Fighter), typeof(AudioSource), typeof(Rigidbody));
+		GameObject robot = Robot(name, new Vector3(x, 0.5f, 0f), typeof(global::FighterPart), typeof(UpRight),
+			new[] { typeof(Fighter), typeof(AudioSource), typeof(Rigidbody) }.Concat(scripts).ToArray());
 		robot.rigidbody.isKinematic = true;
-		foreach (Type script in scripts)
-		{
-			robot.AddComponent(script);
-		}
 		return robot;
 	}
 

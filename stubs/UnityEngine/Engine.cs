@@ -133,7 +133,6 @@ namespace UnityEngine
 			}
 			Each("Update");
 			Each("LateUpdate");
-			Time.time += Time.deltaTime;
 			if (pendingLevel != null)
 			{
 				string level = pendingLevel;

@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
-		public static float time;
 
 		/// <summary>One fixed step times timeScale.</summary>
 		public static float deltaTime => fixedDeltaTime * timeScale;
