@@ -29,6 +29,10 @@ public class LibraryTests
 		linear.wi = linear.initializeMatrix(3, 4, 1f);
 		Assert.InRange(bounded.activate(new[] { 1.0, 1.0 })[0], -1.0, 1.0);
 		Assert.True(linear.activate(new[] { 1.0, 1.0 })[0] > 10.0);
+		MLP named = new MLP(2, 4, 1, new string("sigmoid".ToCharArray()));
+		named.wo = named.initializeMatrix(4, 1, 5f);
+		named.wi = named.initializeMatrix(3, 4, 20f);
+		Assert.Equal(1.0, named.activate(new[] { 1.0, 1.0 })[0], 5);
 	}
 
 	[Fact]

@@ -44,6 +44,7 @@ public class OfficeTests
 		Play.Lines("focus 1", "click TrainRobot");
 		Assert.True(fighter.strength - strength > fighter.speed - speed);
 		Assert.True(fighter.strength - strength > fighter.toughness - toughness);
+		Assert.InRange(fighter.strength - strength, 0.049f, 0.151f);
 		Assert.Equal((8000f - float.Parse(trainCost)).ToString("F2"), GameState.cash.ToString("F2"));
 
 		float cash = GameState.cash;
@@ -59,6 +60,19 @@ public class OfficeTests
 		Assert.Equal(cash + 11000f, GameState.cash);
 		Play.Lines("click Exit");
 		Assert.Equal("MainMenu", Engine.loadedLevel);
+	}
+
+	[Fact]
+	public void SellingEarnsTheShownPriceInHalfADay()
+	{
+		Play.OfficeWithRobot();
+		GameState.fame = 10f;
+		Play.Script<OfficeMenu>().SetAllText();
+		Assert.Equal("Sell Robot (0.5 Days)\nEarn: 1175.00", Play.Text("SellButtonText"));
+		float cash = GameState.cash, day = GameState.day;
+		Play.Lines("click SellRobot");
+		Assert.Equal(cash + 1175f, GameState.cash);
+		Assert.Equal(day + 0.5f, GameState.day);
 	}
 
 	[Fact]

@@ -76,6 +76,19 @@ public class PrototypeTests
 	}
 
 	[Fact]
+	public void UpRightHoldsAHeavyStructureAtItsHeight()
+	{
+		Play.Start("Prototype");
+		GameObject heavy = new GameObject("Heavy", typeof(Rigidbody), typeof(SphereCollider));
+		heavy.transform.position = new Vector3(0f, 0.5f, 20f);
+		heavy.rigidbody.mass = 6f;
+		heavy.AddComponent<Prototype::UpRight>();
+		heavy.transform.position = new Vector3(0f, 0.6f, 20f);
+		Play.Lines("run 100");
+		Assert.InRange(heavy.transform.position.y, 0.45f, 0.55f);
+	}
+
+	[Fact]
 	public void FunctionsMeasureDistanceAndUnpackVectors()
 	{
 		Assert.Equal(5.0, Prototype::Functions.Distance(new[] { 0.0, 0.0 }, new[] { 3.0, 4.0 }));

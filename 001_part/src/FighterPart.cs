@@ -57,7 +57,7 @@ public class FighterPart : MonoBehaviour
 		}
 		float newEnergy = getTotalKineticEnergy(collision.rigidbody);
 		int id = collision.gameObject.GetInstanceID();
-		float delta = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", kineticEneryDict[id], newEnergy));
+		float delta = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", kineticEneryDict[id] ?? newEnergy, newEnergy));
 		// Only losses count: TakeDamage ignores a zero or negative delta, so energy gained during
 		// contact does no damage.
 		TakeDamage(delta, collision.gameObject);
@@ -72,7 +72,7 @@ public class FighterPart : MonoBehaviour
 		}
 		float newEnergy = getTotalKineticEnergy(collision.rigidbody);
 		int id = collision.gameObject.GetInstanceID();
-		float delta = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", kineticEneryDict[id], newEnergy));
+		float delta = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", kineticEneryDict[id] ?? newEnergy, newEnergy));
 		// The entry for this object is left in the dictionary after contact ends.
 		TakeDamage(delta, collision.gameObject);
 	}

@@ -53,18 +53,18 @@ public class MLP
 		randomizeWeights();
 
 		// If no name matches, no output function is set.
-		if (init_outputFunction == (object)"sigmoid")
+		if (object.Equals(init_outputFunction, "sigmoid"))
 		{
 			outputFunction = new FloatFunction(this.sigmoid);
 			outputDerivative = new ObjectFunction(this.dsigmoid);
 		}
 		// The name "limitedLinear" selects wideSigmoid, tanh of x/2, not the limitedLinear method.
-		if (init_outputFunction == (object)"limitedLinear")
+		if (object.Equals(init_outputFunction, "limitedLinear"))
 		{
 			outputFunction = new FloatFunction(this.wideSigmoid);
 			outputDerivative = new ObjectFunction(this.dWideSigmoid);
 		}
-		else if (init_outputFunction == (object)"linear")
+		else if (object.Equals(init_outputFunction, "linear"))
 		{
 			outputFunction = new ObjectFunction(linear);
 			outputDerivative = new IntFunction(dlinear);
@@ -192,7 +192,7 @@ public class MLP
 
 	public virtual Single tanh(object x)
 	{
-		return (Mathf.Exp(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Multiply", 2, x))) - 1) / (Mathf.Exp(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Multiply", 2, x))) + 1);
+		return 1 - 2 / (Mathf.Exp(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Multiply", 2, x))) + 1);
 	}
 
 	public virtual Single wideSigmoid(object x)

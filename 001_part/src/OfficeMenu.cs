@@ -320,7 +320,7 @@ public class OfficeMenu : MonoBehaviour
 			UnityEngine.Object.Destroy(selectedRobotButton);
 			GameState.myRobot = null;
 			GameState.cash += 1000f;
-			GameState.ChangeDay(0.25f);
+			GameState.ChangeDay(0.5f);
 			SetAllText();
 		}
 	}
@@ -347,19 +347,19 @@ public class OfficeMenu : MonoBehaviour
 					fighter.toughness += UnityEngine.Random.Range(0f, 0.1f);
 					break;
 				case 0:
-					fighter.speed += UnityEngine.Random.Range(0.5f, 0.15f);
+					fighter.speed += UnityEngine.Random.Range(0.05f, 0.15f);
 					fighter.strength += UnityEngine.Random.Range(0f, 0.05f);
 					fighter.toughness += UnityEngine.Random.Range(0f, 0.05f);
 					break;
 				case 1:
 					fighter.speed += UnityEngine.Random.Range(0f, 0.05f);
-					fighter.strength += UnityEngine.Random.Range(0.5f, 0.15f);
+					fighter.strength += UnityEngine.Random.Range(0.05f, 0.15f);
 					fighter.toughness += UnityEngine.Random.Range(0f, 0.05f);
 					break;
 				case 2:
 					fighter.speed += UnityEngine.Random.Range(0f, 0.05f);
 					fighter.strength += UnityEngine.Random.Range(0f, 0.05f);
-					fighter.toughness += UnityEngine.Random.Range(0.5f, 0.15f);
+					fighter.toughness += UnityEngine.Random.Range(0.05f, 0.15f);
 					break;
 				}
 				SetAllText();

@@ -31,12 +31,11 @@ public class UpRight : MonoBehaviour {
 	void FixYPosition()
 	{	
 		// Horizontal velocity is kept while vertical velocity is set directly, proportional to the
-		// height error times gravity and total mass.
+		// height error times gravity, whatever the total mass.
 		Vector3 yForce = rigidbody.velocity;
-		float mass = -Physics.gravity.y * totalMass;
-	    // Example: 0.5 below target with mass 2 and gravity 9.81 gives 0.5*2*19.62, about 19.6
-	    // upward.
-	    yForce.y = (centerY - transform.position.y) * upMagnitude * mass;
+		float gravity = -Physics.gravity.y;
+	    // Example: 0.5 below target with gravity 9.81 gives 0.5*2*9.81, about 9.8 upward.
+	    yForce.y = (centerY - transform.position.y) * upMagnitude * gravity;
 	    rigidbody.velocity = yForce;
 	}
 	
