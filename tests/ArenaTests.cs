@@ -32,7 +32,7 @@ public class ArenaTests
 		Play.Lines("run 200");
 		Assert.True((Body(GameState.opponentRobot).position - Body(GameState.myRobot).position).magnitude < gap - 2f);
 		Assert.Equal(Body(GameState.myRobot).position.x, GameObject.Find("Main Camera").transform.position.x, 4);
-		Assert.Equal(Mine.health, Play.Find("MyHealth").GetComponent<Slider>().value);
+		Assert.Equal(System.Math.Max(0f, Mine.health), Play.Find("MyHealth").GetComponent<Slider>().value);
 		Assert.Equal("Transparent", GameObject.Find("Main Camera").GetComponent<UnityEngine.Camera>().replacementShader.name);
 	}
 

@@ -45,7 +45,7 @@ public class OfficeTests
 		Assert.True(fighter.strength - strength > fighter.speed - speed);
 		Assert.True(fighter.strength - strength > fighter.toughness - toughness);
 		Assert.InRange(fighter.strength - strength, 0.049f, 0.151f);
-		Assert.Equal((8000f - float.Parse(trainCost)).ToString("F2"), GameState.cash.ToString("F2"));
+		Assert.Equal(8000f - float.Parse(trainCost), GameState.cash, 0.01f);
 
 		float cash = GameState.cash;
 		Play.Lines("click SellRobot");
