@@ -63,19 +63,6 @@ public class OfficeTests
 	}
 
 	[Fact]
-	public void SellingEarnsTheShownPriceInHalfADay()
-	{
-		Play.OfficeWithRobot();
-		GameState.fame = 10f;
-		Play.Script<OfficeMenu>().SetAllText();
-		Assert.Equal("Sell Robot (0.5 Days)\nEarn: 1175.00", Play.Text("SellButtonText"));
-		float cash = GameState.cash, day = GameState.day;
-		Play.Lines("click SellRobot");
-		Assert.Equal(cash + 1175f, GameState.cash);
-		Assert.Equal(day + 0.5f, GameState.day);
-	}
-
-	[Fact]
 	public void TrainingWithoutASelectedRobotAndBuyingWithoutCashChangeNothing()
 	{
 		Play.Start("MainMenu");
@@ -137,7 +124,7 @@ public class OfficeTests
 	}
 
 	[Fact]
-	public void PricesAreShownAgainstTheAdvertisingMoney()
+	public void PricesAreShownAgainstTheAdvertisingMoneyAndSellingEarnsTheShownPrice()
 	{
 		Fighter fighter = Play.OfficeWithRobot();
 		GameState.fame = 10f;
@@ -149,5 +136,9 @@ public class OfficeTests
 		Assert.Equal("Wait (1 Day)\nEarn: 350.00", Play.Text("WaitButtonText"));
 		Assert.Equal("Arrange Match (1 Day)\nCost: 650.00", Play.Text("MatchButtonText"));
 		Assert.Equal("Upgrade Robot (0.5 Days)\nCost: " + (trainCost - 175f).ToString("F2"), Play.Text("TrainButtonText"));
+		float cash = GameState.cash, day = GameState.day;
+		Play.Lines("click SellRobot");
+		Assert.Equal(cash + 1175f, GameState.cash);
+		Assert.Equal(day + 0.5f, GameState.day);
 	}
 }
