@@ -100,7 +100,7 @@ namespace Boo.Lang.Runtime
 			throw new MissingMethodException(operands[0]?.GetType().Name ?? "null", operatorName);
 		}
 
-		static bool Fits(object value, Type type) => value == null ? !type.IsValueType : type.IsInstanceOfType(value) || (IsNumber(value) && type.IsPrimitive);
+		internal static bool Fits(object value, Type type) => value == null ? !type.IsValueType : type.IsInstanceOfType(value) || (IsNumber(value) && type.IsPrimitive);
 
 		public static float UnboxSingle(object value) => Convert.ToSingle(value);
 

@@ -93,19 +93,15 @@ namespace UnityScript.Lang
 		/// <summary>How well a value fits a parameter: exact 3, assignable 2, numeric 1, else never.</summary>
 		static int Fit(object value, Type parameterType)
 		{
-			if (value == null)
+			if (!RuntimeServices.Fits(value, parameterType))
 			{
-				return parameterType.IsValueType ? -1000 : 2;
+				return -1000;
 			}
-			if (value.GetType() == parameterType)
+			if (value?.GetType() == parameterType)
 			{
 				return 3;
 			}
-			if (parameterType.IsInstanceOfType(value))
-			{
-				return 2;
-			}
-			return value is IConvertible && parameterType.IsPrimitive && !(value is string) ? 1 : -1000;
+			return value == null || parameterType.IsInstanceOfType(value) ? 2 : 1;
 		}
 
 		public static IEnumerator GetEnumerator(object target) => ((IEnumerable)target).GetEnumerator();
