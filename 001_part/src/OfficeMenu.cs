@@ -46,7 +46,7 @@ public class OfficeMenu : MonoBehaviour
 	/// <summary>
 	/// Starting cash and fame for a fresh game.
 	/// </summary>
-	public new virtual void NewGame()
+	public virtual void NewGame()
 	{
 		GameState.cash = 10000;
 		GameState.fame = 0;
@@ -57,7 +57,7 @@ public class OfficeMenu : MonoBehaviour
 	/// the office loads. Selection is cleared because no button is toggled yet, and time scale is
 	/// set back to normal speed.
 	/// </summary>
-	public new virtual void Start()
+	public virtual void Start()
 	{
 		for (IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(GameState.myTeam); enumerator.MoveNext(); AddTeamMemberToPanel(RuntimeServices.Coerce(enumerator.Current, typeof(object))))
 		{
@@ -72,7 +72,7 @@ public class OfficeMenu : MonoBehaviour
 	/// Ends the game once day reaches 100. The gameOver flag makes this run only once, so Continue
 	/// can hide the panel without it reopening on the next frame.
 	/// </summary>
-	public new virtual void Update()
+	public virtual void Update()
 	{
 		if (!GameState.gameOver && !(GameState.day < 100f))
 		{

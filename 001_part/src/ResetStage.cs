@@ -22,7 +22,7 @@ public class ResetStage : MonoBehaviour
 	/// Only objects that are active and have a rigidbody when the scene starts are recorded.
 	/// Objects spawned later are never reset.
 	/// </summary>
-	public new virtual void Start()
+	public virtual void Start()
 	{
 		GameObject[] objects = (GameObject[])FindObjectsOfType(typeof(GameObject) );
 		foreach (var ua in objects)
@@ -44,7 +44,7 @@ public class ResetStage : MonoBehaviour
 		}
 	}
 
-	public new virtual void Update()
+	public virtual void Update()
 	{
 	}
 
@@ -52,7 +52,7 @@ public class ResetStage : MonoBehaviour
 	/// Every 20 seconds of physics time, each recorded object is put back at its starting pose and
 	/// its velocity is cleared.
 	/// </summary>
-	public new virtual void FixedUpdate()
+	public virtual void FixedUpdate()
 	{
 		timeElapsed += Time.deltaTime;
 		if (!(timeElapsed <= maxTime))

@@ -9,11 +9,11 @@ public class RobotSelector : MonoBehaviour
 	/// </summary>
 	public GameObject robot;
 
-	public new virtual void Start()
+	public virtual void Start()
 	{
 	}
 
-	public new virtual void Update()
+	public virtual void Update()
 	{
 	}
 }
