@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityScript.Lang;
@@ -59,8 +58,9 @@ public class OfficeMenu : MonoBehaviour
 	/// </summary>
 	public virtual void Start()
 	{
-		for (IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(GameState.myTeam); enumerator.MoveNext(); AddTeamMemberToPanel(RuntimeServices.Coerce(enumerator.Current, typeof(object))))
+		foreach (object robot in GameState.myTeam)
 		{
+			AddTeamMemberToPanel(robot);
 		}
 		GameState.myRobot = null;
 		selectedRobotButton = null;
@@ -89,7 +89,7 @@ public class OfficeMenu : MonoBehaviour
 	/// </summary>
 	public virtual void AddTeamMemberToPanel(object robot)
 	{
-		GameObject button = (GameObject)Instantiate(robotSelectorButtonPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
+		GameObject button = (GameObject)Instantiate(robotSelectorButtonPrefab, Vector3.zero, Quaternion.identity);
 		RuntimeServices.SetProperty(button.GetComponent("RobotSelector"), "robot", robot);
 		button.transform.SetParent(teamPanel.transform);
 		object fighter = UnityRuntimeServices.Invoke(robot, "GetComponent", new object[1] { "Fighter" }, typeof(MonoBehaviour));
@@ -264,7 +264,7 @@ public class OfficeMenu : MonoBehaviour
 
 	public virtual void ArrangeMatch()
 	{
-		if (!(GameState.myRobot == null))
+		if (GameState.myRobot != null)
 		{
 			Fighter fighter = (Fighter)GameState.myRobot.GetComponent(typeof(Fighter));
 			object matchCost = getMatchCost(fighter);
@@ -280,7 +280,7 @@ public class OfficeMenu : MonoBehaviour
 				float opponentRating = fighter.rating * winRatio + UnityEngine.Random.Range(-40f, 40f);
 				// The opponent's power is the square of its rating over 1050. A rating of 1050
 				// gives power 1, and a rating of 2100 gives power 4.
-				float ratingScale = opponentRating / 1050f;
+				float ratingScale = opponentRating / GameState.DEFAULTELO;
 				GameObject opponent = NewRobot(ratingScale * ratingScale);
 				Fighter opponentFighter = (Fighter)opponent.GetComponent(typeof(Fighter));
 				opponentFighter.rating = opponentRating;
@@ -319,7 +319,7 @@ public class OfficeMenu : MonoBehaviour
 			UnityEngine.Object.Destroy(GameState.myRobot);
 			UnityEngine.Object.Destroy(selectedRobotButton);
 			GameState.myRobot = null;
-			GameState.cash += 1000f;
+			GameState.cash += ROBOTCOST;
 			GameState.ChangeDay(0.5f);
 			SetAllText();
 		}
@@ -396,7 +396,7 @@ public class OfficeMenu : MonoBehaviour
 	[Boo.Lang.DuckTyped]
 	public static object getMatchCost(object fighter)
 	{
-		object ratio = RuntimeServices.InvokeBinaryOperator("op_Division", UnityRuntimeServices.GetProperty(fighter, "rating"), 1050f);
+		object ratio = RuntimeServices.InvokeBinaryOperator("op_Division", UnityRuntimeServices.GetProperty(fighter, "rating"), GameState.DEFAULTELO);
 		return RuntimeServices.InvokeBinaryOperator("op_Multiply", RuntimeServices.InvokeBinaryOperator("op_Multiply", ratio, ratio), 1000f);
 	}
 
@@ -416,8 +416,7 @@ public class OfficeMenu : MonoBehaviour
 	/// </summary>
 	public virtual int GetTrainingFocus()
 	{
-		int i;
-		for (i = 0; i < trainingFocusPanel.transform.childCount; i++)
+		for (int i = 0; i < trainingFocusPanel.transform.childCount; i++)
 		{
 			Transform child = trainingFocusPanel.transform.GetChild(i);
 			if (RuntimeServices.ToBool(UnityRuntimeServices.GetProperty(child.GetComponent("Toggle"), "isOn")))
