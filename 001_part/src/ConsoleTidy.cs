@@ -14,7 +14,7 @@ public class ConsoleTidy : MonoBehaviour
         this.framesSinceClear++;
         // The developer console is cleared every 2000 frames, so how often that happens depends on
         // the frame rate.
-        if ((this.framesSinceClear > 2000))
+        if (this.framesSinceClear > 2000)
         {
             Debug.ClearDeveloperConsole();
             this.framesSinceClear = 0;

@@ -26,7 +26,6 @@ public class GameState : MonoBehaviour
 	[NonSerialized]
 	public static bool gameOver;
 
-	[NonSerialized]
 	public const float DEFAULTELO = 1050f;
 
 	public virtual void Start()
@@ -44,7 +43,7 @@ public class GameState : MonoBehaviour
 	{
 		foreach (object fighterObj in myTeam)
 		{
-			Fighter fighter = ((Fighter)UnityScript.Lang.UnityRuntimeServices.Invoke(fighterObj, "GetComponent", new object[] { typeof(Fighter) }, typeof(MonoBehaviour)));
+			Fighter fighter = (Fighter)UnityScript.Lang.UnityRuntimeServices.Invoke(fighterObj, "GetComponent", new object[] { typeof(Fighter) }, typeof(MonoBehaviour));
 			UnityScript.Lang.UnityRuntimeServices.Invoke(fighter, "ReduceFatigue", new object[] { Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Multiply", 0.05f, deltaDay) }, typeof(MonoBehaviour));
 		}
 	}

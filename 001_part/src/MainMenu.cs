@@ -33,7 +33,7 @@ public class MainMenu : MonoBehaviour
 	public virtual void HowToPlay()
 	{
 		// Each call toggles the panel.
-		if ((bool)howToPlayPanel.active)
+		if (howToPlayPanel.active)
 		{
 			howToPlayPanel.SetActive(false);
 		}

@@ -7,10 +7,6 @@ public class TestArenaHandler : MonoBehaviour
 	public GameObject leftRobot;
 	public GameObject rightRobot;
 	
-	public TestArenaHandler()
-	{
-	}
-	
 	public virtual void Start()
 	{
 	}
