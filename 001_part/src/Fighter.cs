@@ -38,13 +38,12 @@ public class Fighter : MonoBehaviour
         int id = Random.Range(0, 10000);
         robotName = string.Format("Robot #{0}", id);
         this.myBrain = (SimpleFighterAI)this.gameObject.GetComponent(typeof(SimpleFighterAI));
-        GameObject[] fighters;
-        fighters = GameObject.FindGameObjectsWithTag("fighter");
+        GameObject[] fighters = GameObject.FindGameObjectsWithTag("fighter");
         // If more than two objects are tagged as fighters, the last one found becomes the
         // opponent.
         foreach (GameObject fighter in fighters)
         {
-            if ((fighter != this.gameObject))
+            if (fighter != this.gameObject)
             {
                 this.opponentsBrain = (SimpleFighterAI)fighter.GetComponent(typeof(SimpleFighterAI));
             }
@@ -65,7 +64,7 @@ public class Fighter : MonoBehaviour
         fatigue -= amount;
         // Fatigue is clamped to at least 1, so the stat getters never increase a stat and never
         // divide by zero.
-        if (!((fatigue >= 1)))
+        if (!(fatigue >= 1))
         {
             fatigue = 1;
         }
@@ -92,13 +91,12 @@ public class Fighter : MonoBehaviour
         FighterPart fighterpart = (FighterPart)otherObject.GetComponent(typeof(FighterPart));
         // Contact with the robot's own parts does no damage. Contact with scenery has a strength
         // factor of 1.
-        if (((fighterpart == null) 
-                    || (fighterpart.fighter != this)))
+        if (fighterpart == null || fighterpart.fighter != this)
         {
-            if ((fighterpart != null))
+            if (fighterpart != null)
             {
                 float strength = fighterpart.fighter.GetStrength();
-                if ((strength > STRENGTHTHRESHOLD))
+                if (strength > STRENGTHTHRESHOLD)
                 {
                     // Only strength above the threshold of 5 amplifies a hit: strength 8 gives a
                     // factor of 4.
@@ -108,16 +106,16 @@ public class Fighter : MonoBehaviour
             // Damage falls with the square of the robot's own toughness and also with its own
             // strength. For example, a force of 10 with multiplier 1 against toughness 2 and
             // strength 1 does 2.5 damage.
-            float damage = ((impactForce * damageMultiplier) * strengthFactor) / ((GetToughness() * GetToughness()) * GetStrength());
+            float damage = impactForce * damageMultiplier * strengthFactor / (GetToughness() * GetToughness() * GetStrength());
             health -= damage;
             if (backgroundSound)
             {
                 // Each hit raises the music volume by damage/60, which undoes the fade in
                 // ArenaHandler.
-                backgroundSound.volume = (backgroundSound.volume + (damage / 60.00000f));
+                backgroundSound.volume += damage / 60f;
             }
             // Only hits above 0.1 play a sound, with the volume equal to the damage.
-            if ((damage > 0.1f))
+            if (damage > 0.1f)
             {
                 audio.PlayOneShot(hitSound, damage);
             }
@@ -129,7 +127,7 @@ public class Fighter : MonoBehaviour
         foreach (object obj in (IEnumerable)root)
         {
             object child = obj;
-            if ((child is Transform == false))
+            if (!(child is Transform))
             {
                 child = Boo.Lang.Runtime.RuntimeServices.Coerce(child, typeof(Transform));
             }
@@ -143,7 +141,7 @@ public class Fighter : MonoBehaviour
         foreach (object childobj in part)
         {
             object child = childobj;
-            if ((child is Transform == false))
+            if (!(child is Transform))
             {
                 child = Boo.Lang.Runtime.RuntimeServices.Coerce(child, typeof(Transform));
             }
@@ -153,10 +151,10 @@ public class Fighter : MonoBehaviour
     
     public virtual void SetInitialPositions()
     {
-        foreach (object rootobj in this.parts)
+        foreach (object entry in this.parts)
         {
-            object partObj = rootobj;
-            if ((partObj is GameObject == false))
+            object partObj = entry;
+            if (!(partObj is GameObject))
             {
                 partObj = Boo.Lang.Runtime.RuntimeServices.Coerce(partObj, typeof(GameObject));
             }
@@ -172,29 +170,28 @@ public class Fighter : MonoBehaviour
     
     public virtual void ResetPositions()
     {
-        Vector3 v = new Vector3(0, 0, 0);
-        for (int i = 0; (i < this.parts.length); i++)
+        for (int i = 0; i < this.parts.length; i++)
         {
-            object orig = this.parts[i];
-            if ((orig is GameObject == false))
+            object partObj = this.parts[i];
+            if (!(partObj is GameObject))
             {
-                orig = Boo.Lang.Runtime.RuntimeServices.Coerce(orig, typeof(GameObject));
+                partObj = Boo.Lang.Runtime.RuntimeServices.Coerce(partObj, typeof(GameObject));
             }
-            GameObject part = (GameObject)orig;
-            Boo.Lang.Hash o = (Boo.Lang.Hash)this.initialPositions[i];
-            part.transform.position = (Vector3)o["pos"];
-            part.transform.rotation = (Quaternion)o["rot"];
+            GameObject part = (GameObject)partObj;
+            Boo.Lang.Hash initial = (Boo.Lang.Hash)this.initialPositions[i];
+            part.transform.position = (Vector3)initial["pos"];
+            part.transform.rotation = (Quaternion)initial["rot"];
             // Only linear velocity is cleared; angular velocity is left as it was.
-            part.rigidbody.velocity = v;
+            part.rigidbody.velocity = Vector3.zero;
         }
     }
     
     public virtual void ChangeColor(object material)
     {
-        foreach (object root in this.parts)
+        foreach (object entry in this.parts)
         {
-            object partObj = root;
-            if ((partObj is GameObject == false))
+            object partObj = entry;
+            if (!(partObj is GameObject))
             {
                 partObj = Boo.Lang.Runtime.RuntimeServices.Coerce(partObj, typeof(GameObject));
             }
@@ -202,10 +199,10 @@ public class Fighter : MonoBehaviour
             MeshRenderer meshrenderer = (MeshRenderer)part.GetComponent(typeof(MeshRenderer));
             // Only parts that use the shared RobotBody material are recoloured. Every part is
             // expected to have a MeshRenderer.
-            if ((meshrenderer.material.name == "RobotBody (Instance)"))
+            if (meshrenderer.material.name == "RobotBody (Instance)")
             {
                 object newMaterial = material;
-                if ((newMaterial is Material == false))
+                if (!(newMaterial is Material))
                 {
                     newMaterial = Boo.Lang.Runtime.RuntimeServices.Coerce(newMaterial, typeof(Material));
                 }
@@ -219,34 +216,33 @@ public class Fighter : MonoBehaviour
         float factor = Mathf.Sqrt(GetToughness());
         // Size is the square root of toughness, capped at 2.2, so toughness above about 4.84 no
         // longer makes the robot bigger.
-        return ((factor > 2.2f) ? 2.2f : factor);
+        return factor > 2.2f ? 2.2f : factor;
     }
     
     public virtual float getMassFactor()
     {
         float factor = GetStrength();
-        return ((factor > STRENGTHTHRESHOLD) ? STRENGTHTHRESHOLD : factor);
+        return factor > STRENGTHTHRESHOLD ? STRENGTHTHRESHOLD : factor;
     }
     
     public virtual void AdjustMassSize()
     {
         float factor = getScalingFactor();
-        this.transform.localScale = (new Vector3(1, 1, 1) * factor);
-        for (int i = 0; (i < this.parts.length); i++)
+        this.transform.localScale = Vector3.one * factor;
+        for (int i = 0; i < this.parts.length; i++)
         {
             // Positions are scaled from the stored world-space starting points, which assumes the
             // robot was built around the world origin.
             Vector3 position = (Vector3)((Boo.Lang.Hash)this.initialPositions[i])["pos"] * factor;
-            object childPart = this.parts[i];
-            object transform = UnityScript.Lang.UnityRuntimeServices.GetProperty(childPart, "transform");
-            Boo.Lang.Runtime.RuntimeServices.SetProperty(transform, "position", position);
+            object partTransform = UnityScript.Lang.UnityRuntimeServices.GetProperty(this.parts[i], "transform");
+            Boo.Lang.Runtime.RuntimeServices.SetProperty(partTransform, "position", position);
         }
         // The mass factor is strength capped at 5, the same value as the damage threshold.
         float massFactor = getMassFactor();
-        foreach (object l in this.parts)
+        foreach (object part in this.parts)
         {
-            UnityScript.Lang.UnityRuntimeServices.Invoke(UnityScript.Lang.UnityRuntimeServices.Invoke(l, "GetComponent", new object[] {typeof(FighterPart)}, typeof(MonoBehaviour)), "ScaleMass", new object[] {massFactor}, typeof(MonoBehaviour));
-            object upright = UnityScript.Lang.UnityRuntimeServices.Invoke(l, "GetComponent", new object[] {typeof(UpRight)}, typeof(MonoBehaviour));
+            UnityScript.Lang.UnityRuntimeServices.Invoke(UnityScript.Lang.UnityRuntimeServices.Invoke(part, "GetComponent", new object[] {typeof(FighterPart)}, typeof(MonoBehaviour)), "ScaleMass", new object[] {massFactor}, typeof(MonoBehaviour));
+            object upright = UnityScript.Lang.UnityRuntimeServices.Invoke(part, "GetComponent", new object[] {typeof(UpRight)}, typeof(MonoBehaviour));
             if (Boo.Lang.Runtime.RuntimeServices.ToBool(upright))
             {
                 // UpRight is re-initialised after the mass changes, since the mass it was set up
