@@ -20,7 +20,7 @@ public class FighterPart : MonoBehaviour
 
 	public float initialMass;
 
-	private Hash kineticEneryDict = new Hash();
+	private Hash kineticEnergyDict = new Hash();
 
 	public virtual void Start()
 	{
@@ -46,7 +46,7 @@ public class FighterPart : MonoBehaviour
 		int id = collision.gameObject.GetInstanceID();
 		// Stores the combined energy at first contact so later collision callbacks can measure the
 		// drop since the last reading.
-		kineticEneryDict[id] = getTotalKineticEnergy(collision.rigidbody);
+		kineticEnergyDict[id] = getTotalKineticEnergy(collision.rigidbody);
 	}
 
 	public virtual void OnCollisionStay(Collision collision)
@@ -57,11 +57,11 @@ public class FighterPart : MonoBehaviour
 		}
 		float newEnergy = getTotalKineticEnergy(collision.rigidbody);
 		int id = collision.gameObject.GetInstanceID();
-		float delta = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", kineticEneryDict[id] ?? newEnergy, newEnergy));
+		float delta = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", kineticEnergyDict[id] ?? newEnergy, newEnergy));
 		// Only losses count: TakeDamage ignores a zero or negative delta, so energy gained during
 		// contact does no damage.
 		TakeDamage(delta, collision.gameObject);
-		kineticEneryDict[id] = newEnergy;
+		kineticEnergyDict[id] = newEnergy;
 	}
 
 	public virtual void OnCollisionExit(Collision collision)
@@ -72,7 +72,7 @@ public class FighterPart : MonoBehaviour
 		}
 		float newEnergy = getTotalKineticEnergy(collision.rigidbody);
 		int id = collision.gameObject.GetInstanceID();
-		float delta = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", kineticEneryDict[id] ?? newEnergy, newEnergy));
+		float delta = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Subtraction", kineticEnergyDict[id] ?? newEnergy, newEnergy));
 		// The entry for this object is left in the dictionary after contact ends.
 		TakeDamage(delta, collision.gameObject);
 	}
@@ -92,7 +92,7 @@ public class FighterPart : MonoBehaviour
 	public virtual Fighter FindFighter(Transform node)
 	{
 		Fighter mainFighter = (Fighter)node.GetComponent(typeof(Fighter));
-		if ((bool)mainFighter)
+		if (mainFighter)
 		{
 			return mainFighter;
 		}
@@ -115,15 +115,15 @@ public class FighterPart : MonoBehaviour
 
 	public virtual float getTotalKineticEnergy(Rigidbody otherRigidbody)
 	{
-		float otherEnergy = getKineticEnergy(rigidbody);
-		float mainEnergy = 0;
+		float ownEnergy = getKineticEnergy(rigidbody);
+		float otherEnergy = 0;
 		// The other body may have no rigidbody, e.g. static scenery; then only this part's energy
 		// counts.
-		if ((bool)otherRigidbody)
+		if (otherRigidbody)
 		{
-			mainEnergy = getKineticEnergy(otherRigidbody);
+			otherEnergy = getKineticEnergy(otherRigidbody);
 		}
-		return otherEnergy + mainEnergy;
+		return ownEnergy + otherEnergy;
 	}
 
 	public virtual void Main()

@@ -48,11 +48,11 @@ public class RobotController : MonoBehaviour
 	public virtual void MoveHand(Transform hand, Vector3 forceVector)
 	{
 		Vector3 vector = LimitMovement(forceVector);
-		float num = 15f * speed * massMultiplier;
-		hand.rigidbody.AddForce(vector * num);
+		float force = 15f * speed * massMultiplier;
+		hand.rigidbody.AddForce(vector * force);
 		// Equal and opposite force on the body gives recoil, so a hand push adds no net force to
 		// the pair.
-		myCenter.rigidbody.AddForce(-vector * num);
+		myCenter.rigidbody.AddForce(-vector * force);
 	}
 
 	/// <summary>
@@ -85,9 +85,9 @@ public class RobotController : MonoBehaviour
 			{
 				current = RuntimeServices.Coerce(current, typeof(Transform));
 			}
-			Transform transform = (Transform)current;
-			SetMyParts(transform);
-			UnityRuntimeServices.Update(enumerator, transform);
+			Transform child = (Transform)current;
+			SetMyParts(child);
+			UnityRuntimeServices.Update(enumerator, child);
 		}
 	}
 
@@ -97,21 +97,16 @@ public class RobotController : MonoBehaviour
 	/// </summary>
 	public virtual Transform FindOtherPart(object tag, Transform myPart)
 	{
-		object @object = tag;
+		object tagName = tag;
 		if (!(tag is string))
 		{
-			@object = RuntimeServices.Coerce(@object, typeof(string));
+			tagName = RuntimeServices.Coerce(tagName, typeof(string));
 		}
-		GameObject[] array = GameObject.FindGameObjectsWithTag((string)@object);
-		int num = 0;
-		GameObject[] array2 = array;
-		int num2 = array2.Length;
-		for (; num < num2; num++)
+		foreach (GameObject part in GameObject.FindGameObjectsWithTag((string)tagName))
 		{
-			GameObject gameObject = array2[num];
-			if ((UnityEngine.Object)myPart.gameObject != (UnityEngine.Object)gameObject)
+			if (myPart.gameObject != part)
 			{
-				return gameObject.transform;
+				return part.transform;
 			}
 		}
 		return null;
@@ -123,10 +118,10 @@ public class RobotController : MonoBehaviour
 		opponentLeftHand = FindOtherPart("fighterLeftHand", myLeftHand);
 		opponentCenter = FindOtherPart("fighterCenter", myCenter);
 		// Excludes this object, so the controller must sit on the "fighter"-tagged object.
-		Transform transform = FindOtherPart("fighter", this.transform);
-		if ((bool)transform)
+		Transform opponent = FindOtherPart("fighter", this.transform);
+		if (opponent)
 		{
-			opponentFighter = (Fighter)transform.GetComponent(typeof(Fighter));
+			opponentFighter = (Fighter)opponent.GetComponent(typeof(Fighter));
 		}
 	}
 
