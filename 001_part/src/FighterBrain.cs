@@ -54,13 +54,13 @@ public class FighterBrain : RobotController
         UnityEngine.Debug.Log("brain reset");
         // Exploration starts at zero, so the brain's own choice is always used unless exploration
         // is raised from outside.
-        exploration = (Vector3.zero.x);
+        exploration = 0f;
         reward = defaultReward;
         brainInputSize = 2;
         brainOutputSize = 2;
         brain = new NeuralField(brainInputSize, 1f, brainOutputSize);
         UnityEngine.Debug.Log(brain.num_neurons);
-        critic = new NeuralField((brainInputSize + brainOutputSize), 0.5f, 1);
+        critic = new NeuralField(brainInputSize + brainOutputSize, 0.5f, 1);
         UnityEngine.Debug.Log(critic.num_neurons);
         currentOutputVector = MakeRandomTargets();
     }
@@ -74,7 +74,7 @@ public class FighterBrain : RobotController
         // The reward builds up every physics step as negative distance to the centre and is spent
         // once per maxTime window.
         this.addDistanceRewards();
-        if ((this.exploration > 0.02f))
+        if (this.exploration > 0.02f)
         {
             this.exploration -= 0.00005f;
         }
@@ -82,12 +82,12 @@ public class FighterBrain : RobotController
         // Once per window, the previous input and action are learned against the reward gathered
         // since then, and only after that are a new input and action chosen. stageReset sets
         // timeElapsed past maxTime so that a new decision is made on the very next step.
-        if ((this.timeElapsed > this.maxTime))
+        if (this.timeElapsed > this.maxTime)
         {
             this.timeElapsed = 0;
             // The input is null after a reset, which skips learning for the first window because
             // there is no earlier action yet.
-            if ((currentInputVector != null))
+            if (currentInputVector != null)
             {
                 this.TeachBrain(currentInputVector);
                 this.TDCriticLearn(currentInputVector, currentOutputVector);
@@ -102,20 +102,20 @@ public class FighterBrain : RobotController
     public virtual void PerformActions(object movements)
     {
         Vector3 dir = new Vector3(Convert.ToSingle(Boo.Lang.Runtime.RuntimeServices.GetSlice(movements, string.Empty, new object[] {0})), 0, Convert.ToSingle(Boo.Lang.Runtime.RuntimeServices.GetSlice(movements, string.Empty, new object[] {1})));
-        ((Component)myCenter).rigidbody.AddForce((dir * speed));
+        myCenter.rigidbody.AddForce(dir * speed);
     }
     
     public virtual void addDistanceRewards()
     {
-        Vector3 target = new Vector3(0, 0, 0) - myCenter.position;
+        Vector3 target = Vector3.zero - myCenter.position;
         Debug.DrawRay(myCenter.position, target, Color.red);
         ChangeReward(-target.magnitude / this.ARENAMAX * Time.deltaTime);
     }
     
     public virtual double[] GetBrainInputs()
     {
-        Vector3 target = new Vector3(0, 0, 0) - myCenter.position;
-        Vector3 velocity = ((Component)myCenter).rigidbody.velocity;
+        Vector3 target = Vector3.zero - myCenter.position;
+        Vector3 velocity = myCenter.rigidbody.velocity;
         // Only the offset to the centre is fed in, divided by ARENAMAX. Velocity is gathered but
         // not used.
         Vector3[] inputs = new Vector3[1] {target};
@@ -125,7 +125,7 @@ public class FighterBrain : RobotController
         foreach (Vector3 input in inputs)
         {
             allInputs[index] = input.x / this.ARENAMAX;
-            allInputs[(index + 1)] = input.z / this.ARENAMAX;
+            allInputs[index + 1] = input.z / this.ARENAMAX;
             // The index moves by 3 per vector; with the one vector here only slots 0 and 1 are
             // written.
             index += 3;
@@ -136,7 +136,7 @@ public class FighterBrain : RobotController
     public virtual object ActivateBrain(object inputVector)
     {
         object output = null;
-        if ((UnityEngine.Random.Range(0f, 1f) > exploration))
+        if (UnityEngine.Random.Range(0f, 1f) > exploration)
         {
             output = brain.activate(inputVector);
             Debug.DrawRay(myCenter.position, new Vector3(Convert.ToSingle(Boo.Lang.Runtime.RuntimeServices.GetSlice(output, string.Empty, new object[] {0})) * 5, 0, Convert.ToSingle(Boo.Lang.Runtime.RuntimeServices.GetSlice(output, string.Empty, new object[] {1})) * 5), Color.blue, this.maxTime);
@@ -155,7 +155,7 @@ public class FighterBrain : RobotController
         // The critic is trained straight towards the reward of the window that just ended, with no
         // discounting.
         float target = reward;
-        object curQ = critic.activate(@in);
+        critic.activate(@in);
         critic.learn(new float[] {target}, 1f);
     }
     
@@ -168,25 +168,24 @@ public class FighterBrain : RobotController
     
     public virtual object bestOutputCritic(object inputVector)
     {
-        int rewardsLookahead = 45;
         object best = null;
         // Only the corners of the action cube are scored, which is 4 candidates for 2 outputs. The
         // brain is then taught towards the one with the best predicted value.
         float bestV = -100000000;
-        UnityScript.Lang.Array possiblities = getCornerVectors(brainOutputSize);
-        foreach (object obj in possiblities)
+        UnityScript.Lang.Array possibilities = getCornerVectors(brainOutputSize);
+        foreach (object obj in possibilities)
         {
             object candidate = obj;
-            if ((candidate is double[] == false))
+            if (!(candidate is double[]))
             {
                 candidate = Boo.Lang.Runtime.RuntimeServices.Coerce(candidate, typeof(double[]));
             }
             double[] output = (double[])candidate;
             double[] @in = combineInputOutput(inputVector, output);
             double q = critic.activate(@in)[0];
-            if ((q > bestV))
+            if (q > bestV)
             {
-                bestV = ((float)q);
+                bestV = (float)q;
                 best = (double[])output.Clone();
             }
         }
@@ -198,14 +197,14 @@ public class FighterBrain : RobotController
     
     public virtual double[] combineInputOutput(object inputVector, object outputVector)
     {
-        double[] output = new double[(brainInputSize + brainOutputSize)];
-        for (int i = 0; (i < this.brainInputSize); i++)
+        double[] output = new double[brainInputSize + brainOutputSize];
+        for (int i = 0; i < this.brainInputSize; i++)
         {
             output[i] = System.Convert.ToDouble(Boo.Lang.Runtime.RuntimeServices.GetSlice(inputVector, string.Empty, new object[] {i}));
         }
-        for (int i = 0; (i < this.brainOutputSize); i++)
+        for (int i = 0; i < this.brainOutputSize; i++)
         {
-            output[(i + this.brainInputSize)] = System.Convert.ToDouble(Boo.Lang.Runtime.RuntimeServices.GetSlice(outputVector, string.Empty, new object[] {i}));
+            output[i + this.brainInputSize] = System.Convert.ToDouble(Boo.Lang.Runtime.RuntimeServices.GetSlice(outputVector, string.Empty, new object[] {i}));
         }
         return output;
     }
@@ -213,7 +212,7 @@ public class FighterBrain : RobotController
     public virtual double[] MakeRandomTargets()
     {
         double[] targets = new double[brainOutputSize];
-        for (int i = 0; (i < brainOutputSize); i++)
+        for (int i = 0; i < brainOutputSize; i++)
         {
             targets[i] = UnityEngine.Random.Range(-1f, 1f);
         }
@@ -227,17 +226,17 @@ public class FighterBrain : RobotController
         // returns once the last index passes 1. A size of 2 gives (-1,-1), (1,-1), (-1,1), (1,1).
         double[] curVector = NeuralField.initializeArray(vectorSize, -1f);
         int size = System.Convert.ToInt32(vectorSize);
-        while ((true))
+        while (true)
         {
             vectors.push(curVector.Clone());
             curVector[0] += 2;
             for (int i = 0; (i < size); i++)
             {
-                if ((curVector[i] <= 1))
+                if (curVector[i] <= 1)
                 {
                     continue;
                 }
-                if ((i == size - 1))
+                if (i == size - 1)
                 {
                     return vectors;
                 }
@@ -258,21 +257,21 @@ public class FighterBrain : RobotController
         this.worldModel = new UnityScript.Lang.Array();
         this.currentInputVector = null;
         this.currentOutputVector = null;
-        this.timeElapsed = (this.maxTime + 1);
+        this.timeElapsed = this.maxTime + 1;
     }
     
     public virtual float getDelayedReward()
     {
-        int framesBack = (this.delaySize - 1);
-        float reward = 0;
+        int framesBack = this.delaySize - 1;
+        float total = 0;
         // Up to delaySize−1 recent points are summed, the oldest discounted most, and then the
         // total is divided by delaySize.
-        for (int i = (this.worldModel.length - 1); (i > (this.worldModel.length - this.delaySize)); i--)
+        for (int i = this.worldModel.length - 1; i > this.worldModel.length - this.delaySize; i--)
         {
-            reward = (float)(reward + (Convert.ToDouble(UnityScript.Lang.UnityRuntimeServices.GetProperty(worldModel[i], "reward")) * Mathf.Pow((float)this.discountFactor, framesBack)));
+            total = (float)(total + (Convert.ToDouble(UnityScript.Lang.UnityRuntimeServices.GetProperty(worldModel[i], "reward")) * Mathf.Pow((float)this.discountFactor, framesBack)));
             framesBack--;
         }
-        return (reward / this.delaySize);
+        return total / this.delaySize;
     }
     
     public virtual void LearnModel(object inputVector, object outputVector)
@@ -281,9 +280,9 @@ public class FighterBrain : RobotController
         this.worldModel.push(point);
         // A point is learned only once delaySize newer points exist, so its target includes
         // rewards that came after it.
-        if ((this.worldModel.length > this.delaySize))
+        if (this.worldModel.length > this.delaySize)
         {
-            object pointToLearn = this.worldModel[(this.worldModel.length - this.delaySize)];
+            object pointToLearn = this.worldModel[this.worldModel.length - this.delaySize];
             double[] @in = combineInputOutput(UnityScript.Lang.UnityRuntimeServices.GetProperty(pointToLearn, "inputVector"), UnityScript.Lang.UnityRuntimeServices.GetProperty(pointToLearn, "outputVector"));
             float expectedReward = getDelayedReward();
             UnityScript.Lang.UnityRuntimeServices.Invoke(critic, "activate", new object[] {@in}, typeof(MonoBehaviour));
@@ -298,27 +297,25 @@ public class FighterBrain : RobotController
         foreach (object point in worldModel)
         {
             object pointObj = point;
-            if ((pointObj is WorldModelPoint == false))
+            if (!(pointObj is WorldModelPoint))
             {
                 pointObj = Boo.Lang.Runtime.RuntimeServices.Coerce(pointObj, typeof(WorldModelPoint));
             }
             WorldModelPoint candidate = (WorldModelPoint)pointObj;
             object input = inputVector;
-            if ((input is UnityScript.Lang.Array == false))
+            if (!(input is UnityScript.Lang.Array))
             {
                 input = Boo.Lang.Runtime.RuntimeServices.Coerce(input, typeof(UnityScript.Lang.Array));
             }
             object candidateInput = candidate.inputVector;
-            if ((candidateInput is UnityScript.Lang.Array == false))
+            if (!(candidateInput is UnityScript.Lang.Array))
             {
                 candidateInput = Boo.Lang.Runtime.RuntimeServices.Coerce(candidateInput, typeof(UnityScript.Lang.Array));
             }
             dist = Functions.Distance((UnityScript.Lang.Array)input, (UnityScript.Lang.Array)candidateInput);
             // Only stored points within a distance of 0.2 are considered, and the one with the
             // highest reward wins. If none are close enough, a random action is returned.
-            if ((dist < 0.2f 
-                        && ((best == null) 
-                            || (best.reward < candidate.reward))))
+            if (dist < 0.2f && (best == null || best.reward < candidate.reward))
             {
                 best = candidate;
             }
