@@ -24,22 +24,20 @@ public class ResetStage : MonoBehaviour
 	/// </summary>
 	public virtual void Start()
 	{
-		GameObject[] objects = (GameObject[])FindObjectsOfType(typeof(GameObject) );
-		foreach (var ua in objects)
+		GameObject[] objects = (GameObject[])FindObjectsOfType(typeof(GameObject));
+		foreach (GameObject sceneObject in objects)
 		{
-			if (ua.activeInHierarchy && (bool)ua.rigidbody)
+			if (sceneObject.activeInHierarchy && sceneObject.rigidbody)
 			{
-				Vector3 position = ua.transform.position;
-				Quaternion rotation = ua.transform.rotation;
-				Hash initialValues = new Hash();
-				initialValues.Add("pos", position);
-				initialValues.Add("rot", rotation);
-				Hash initial = initialValues;
-				UnityScript.Lang.Array positions = initialPositions;
+				Vector3 position = sceneObject.transform.position;
+				Quaternion rotation = sceneObject.transform.rotation;
+				Hash initial = new Hash();
+				initial.Add("pos", position);
+				initial.Add("rot", rotation);
 				Hash entry = new Hash();
-				entry.Add("object", ua);
+				entry.Add("object", sceneObject);
 				entry.Add("initial", initial);
-				positions.push(entry);
+				initialPositions.push(entry);
 			}
 		}
 	}
@@ -57,22 +55,21 @@ public class ResetStage : MonoBehaviour
 		timeElapsed += Time.deltaTime;
 		if (!(timeElapsed <= maxTime))
 		{
-			Vector3 zero = new Vector3(0f, 0f, 0f);
 			IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(initialPositions);
 			while (enumerator.MoveNext())
 			{
-				object objectThing = enumerator.Current;
-				object target = RuntimeServices.GetSlice(objectThing, string.Empty, new object[1] { "object" });
+				object entry = enumerator.Current;
+				object target = RuntimeServices.GetSlice(entry, string.Empty, new object[1] { "object" });
 				// Every recorded object's FighterBrain gets stageReset, if it has one, before its
 				// transform is restored.
-				var curct = UnityRuntimeServices.Invoke(target, "GetComponent", new object[1] { typeof(FighterBrain) }, typeof(MonoBehaviour));
-				if (!RuntimeServices.EqualityOperator(curct, null))
+				object brain = UnityRuntimeServices.Invoke(target, "GetComponent", new object[1] { typeof(FighterBrain) }, typeof(MonoBehaviour));
+				if (!RuntimeServices.EqualityOperator(brain, null))
 				{
-					UnityRuntimeServices.Invoke(curct, "stageReset", new object[0] { }, typeof(MonoBehaviour));
+					UnityRuntimeServices.Invoke(brain, "stageReset", new object[0], typeof(MonoBehaviour));
 				}
 				if (RuntimeServices.ToBool(UnityRuntimeServices.GetProperty(target, "rigidbody")))
 				{
-					object initial = RuntimeServices.GetSlice(objectThing, string.Empty, new object[1] { "initial" });
+					object initial = RuntimeServices.GetSlice(entry, string.Empty, new object[1] { "initial" });
 					object pos = RuntimeServices.GetSlice(initial, string.Empty, new object[1] { "pos" });
 					object positionTransform = UnityRuntimeServices.GetProperty(target, "transform");
 					RuntimeServices.SetProperty(positionTransform, "position", pos);
@@ -89,9 +86,8 @@ public class ResetStage : MonoBehaviour
 					{
 						new UnityRuntimeServices.MemberValueTypeChange(target, "transform", rotationTransform)
 					});
-					Vector3 vector = zero;
 					object body = UnityRuntimeServices.GetProperty(target, "rigidbody");
-					RuntimeServices.SetProperty(body, "velocity", vector);
+					RuntimeServices.SetProperty(body, "velocity", Vector3.zero);
 					UnityRuntimeServices.PropagateValueTypeChanges(new UnityRuntimeServices.ValueTypeChange[1]
 					{
 						new UnityRuntimeServices.MemberValueTypeChange(target, "rigidbody", body)
