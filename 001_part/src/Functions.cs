@@ -23,12 +23,11 @@ public class Functions : MonoBehaviour
 	/// </summary>
 	public static double Distance(UnityScript.Lang.Array x, UnityScript.Lang.Array y)
 	{
-		double delta = default(double);
 		double sum = 0;
 		
 		for (int i = 0; i < x.length; i++)
 		{
-			delta = RuntimeServices.UnboxDouble(RuntimeServices.InvokeBinaryOperator("op_Subtraction", x[i], y[i]));
+			double delta = RuntimeServices.UnboxDouble(RuntimeServices.InvokeBinaryOperator("op_Subtraction", x[i], y[i]));
 			sum += delta * delta;
 		}
 
@@ -42,9 +41,9 @@ public class Functions : MonoBehaviour
 	/// </summary>
 	public static double NextGaussianDouble()
 	{
-		double v1 = default(double);
-		double v2 = default(double);
-		double s = default(double);
+		double v1;
+		double v2;
+		double s;
 		while (true)
 		{
 			v1 = 2f * UnityEngine.Random.value - 1f;
@@ -62,7 +61,7 @@ public class Functions : MonoBehaviour
 	/// <summary>
 	/// exp(-x²/variance): 1 at x = 0, falling toward 0 as |x| grows.
 	/// </summary>
-	public static Single gaussian(object x, object variance)
+	public static float gaussian(object x, object variance)
 	{
 		return Mathf.Exp(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Division", RuntimeServices.InvokeUnaryOperator("op_UnaryNegation", RuntimeServices.InvokeBinaryOperator("op_Multiply", x, x)), variance)));
 	}
@@ -93,7 +92,7 @@ public class Functions : MonoBehaviour
 	/// Adds element-wise and clamps each result to [min, max]. noiseVector must be at least as long
 	/// as vector.
 	/// </summary>
-	public static Single[] addNoise(object vector, object noiseVector, object min, object max)
+	public static float[] addNoise(object vector, object noiseVector, object min, object max)
 	{
 		float[] noisyVector = new float[RuntimeServices.UnboxInt32(UnityScript.Lang.UnityRuntimeServices.GetProperty(vector, "length"))];
 

@@ -112,11 +112,11 @@ public class MLP
 	/// </summary>
 	public virtual void learn(object targets, object learningRate)
 	{
-		double error = default(double);
-		double change = default(double);
-		int j = default(int);
-		int k = default(int);
-		int i = default(int);
+		double error;
+		double change;
+		int j;
+		int k;
+		int i;
 		double[] output_deltas = new double[no];
 
 		for (k = 0; k < no; k++)
@@ -190,17 +190,17 @@ public class MLP
 		return 1;
 	}
 
-	public virtual Single tanh(object x)
+	public virtual float tanh(object x)
 	{
 		return 1 - 2 / (Mathf.Exp(RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Multiply", 2, x))) + 1);
 	}
 
-	public virtual Single wideSigmoid(object x)
+	public virtual float wideSigmoid(object x)
 	{
 		return tanh(RuntimeServices.InvokeBinaryOperator("op_Division", x, 2f));
 	}
 
-	[Boo.Lang.DuckTypedAttribute]
+	[Boo.Lang.DuckTyped]
 	public virtual object dWideSigmoid(object y)
 	{
 		// Derivative of tanh(x/2) written in terms of its output: (1 - y²)/2. For y = 0 that gives
@@ -208,12 +208,12 @@ public class MLP
 		return RuntimeServices.InvokeBinaryOperator("op_Subtraction", 0.5f, RuntimeServices.InvokeBinaryOperator("op_Division", RuntimeServices.InvokeBinaryOperator("op_Multiply", y, y), 2f));
 	}
 
-	public virtual Single sigmoid(object x)
+	public virtual float sigmoid(object x)
 	{
 		return tanh(x);
 	}
 
-	[Boo.Lang.DuckTypedAttribute]
+	[Boo.Lang.DuckTyped]
 	public virtual object dsigmoid(object y)
 	{
 		return RuntimeServices.InvokeBinaryOperator("op_Subtraction", 1f, RuntimeServices.InvokeBinaryOperator("op_Multiply", y, y));
@@ -221,9 +221,8 @@ public class MLP
 
 	public virtual double[] initializeArray(object size, object fill)
 	{
-		int i = 0;
 		double[] a = new double[RuntimeServices.UnboxInt32(size)];
-		for (; RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", i, size)); i++)
+		for (int i = 0; RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", i, size)); i++)
 		{
 			a[i] = RuntimeServices.UnboxDouble(fill);
 		}
@@ -235,9 +234,8 @@ public class MLP
 	/// </summary>
 	public virtual UnityScript.Lang.Array initializeMatrix(object sizeX, object sizeY, object fill)
 	{
-		int i = 0;
 		UnityScript.Lang.Array m = new UnityScript.Lang.Array();
-		for (; RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", i, sizeX)); i++)
+		for (int i = 0; RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", i, sizeX)); i++)
 		{
 			m.push(initializeArray(sizeY, fill));
 		}
@@ -246,11 +244,9 @@ public class MLP
 
 	public virtual void randomizeMatrix(object m, object min, object max)
 	{
-		int i = 0;
-		for (; RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", i, UnityScript.Lang.UnityRuntimeServices.GetProperty(m, "length"))); i++)
+		for (int i = 0; RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", i, UnityScript.Lang.UnityRuntimeServices.GetProperty(m, "length"))); i++)
 		{
-			int j = 0;
-			for (; RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", j, UnityScript.Lang.UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(m, string.Empty, new object[] { i }), "length"))); j++)
+			for (int j = 0; RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", j, UnityScript.Lang.UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(m, string.Empty, new object[] { i }), "length"))); j++)
 			{
 				RuntimeServices.SetSlice(RuntimeServices.GetSlice(m, string.Empty, new object[] { i }), string.Empty, new object[] { j, UnityScript.Lang.UnityRuntimeServices.Invoke(typeof(UnityEngine.Random), "Range", new object[] { min, max }, typeof(MonoBehaviour)) });
 			}

@@ -30,21 +30,19 @@ public class NeuralField
         this.neuron_contributions = NeuralField.initializeArray(num_neurons, 1.0f);
         // total_contribution stays 0 until the first activate. Calling learn before activate
         // divides by it.
-        this.total_contribution = (float) 0;
-        this.output_vector = NeuralField.initializeArray(output_length, (float) 0);
+        this.total_contribution = 0;
+        this.output_vector = NeuralField.initializeArray(output_length, 0f);
     }
     
     public virtual double[] activate(object input_vec)
     {
-        int o = 0;
-        double[] new_output_vector = NeuralField.initializeArray(this.output_length, (float) 0);
+        double[] new_output_vector = NeuralField.initializeArray(this.output_length, 0f);
         for (int i = 0; i < this.num_neurons; i++) {
             // Closeness is exp(-d*d/variance), where d is the Euclidean distance to the center. It
             // is 1 at the center and falls toward 0 with distance; at d*d equal to variance it is
             // about 0.37.
-            this.neuron_contributions[i] = (double) this.contribuiton(input_vec, Boo.Lang.Runtime.RuntimeServices.GetSlice(this, "neuron_centers", new object[]{ i }), this.neuron_variances[i]);
-            o = 0;
-            for (; o < this.output_length; o++) {
+            this.neuron_contributions[i] = this.contribution(input_vec, Boo.Lang.Runtime.RuntimeServices.GetSlice(this, "neuron_centers", new object[]{ i }), this.neuron_variances[i]);
+            for (int o = 0; o < this.output_length; o++) {
                 object neuron_output = Boo.Lang.Runtime.RuntimeServices.GetSlice(Boo.Lang.Runtime.RuntimeServices.GetSlice(this, "neuron_outputs", new object[]{ i }), string.Empty, new object[]{ o });
                 new_output_vector[o] = Boo.Lang.Runtime.RuntimeServices.UnboxDouble(Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Addition", new_output_vector[o], Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Multiply", neuron_output, this.neuron_contributions[i])));
             }
@@ -52,9 +50,8 @@ public class NeuralField
         // Outputs are a weighted average: each unit's outputs are weighted by its closeness, and
         // the sum is divided by the total closeness. If the input is far from every center, every
         // closeness can round to 0, and this division then yields NaN or infinity.
-        this.total_contribution = (double) this.sum(this.neuron_contributions);
-        o = 0;
-        for (; o < this.output_length; o++) {
+        this.total_contribution = this.sum(this.neuron_contributions);
+        for (int o = 0; o < this.output_length; o++) {
             new_output_vector[o] = new_output_vector[o] / this.total_contribution;
         }
         this.output_vector = new_output_vector;
@@ -182,7 +179,7 @@ public class NeuralField
         }
     }
     
-    public virtual float contribuiton(object input, object neuron_center, object variance)
+    public virtual float contribution(object input, object neuron_center, object variance)
     {
         return this.gaussian(this.distance(input, neuron_center), variance);
     }
@@ -224,7 +221,7 @@ public class NeuralField
     {
         UnityScript.Lang.Array matrix = new UnityScript.Lang.Array();
         for (int i = 0; Boo.Lang.Runtime.RuntimeServices.ToBool(Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_LessThan", i, sizeX)); i++) {
-            matrix.push(((object) NeuralField.initializeArray(sizeY, fill)));
+            matrix.push(NeuralField.initializeArray(sizeY, fill));
         }
         return matrix;
     }

@@ -50,11 +50,10 @@ public class UpRight : MonoBehaviour
 	{
 		float childMass = 0;
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(root);
-		object current;
 		while (enumerator.MoveNext())
 		{
-			current = enumerator.Current;
-			childMass = (float)((double)childMass + this.TotalMass(current));
+			object current = enumerator.Current;
+			childMass = (float)(childMass + this.TotalMass(current));
 		}
 		float ownMass = 0;
 		if (RuntimeServices.ToBool(UnityRuntimeServices.GetProperty(root, "rigidbody")))
