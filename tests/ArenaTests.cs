@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 4 and 5: the match and its result, and the rules they rest on.</summary>
+/// <summary>The match and its result, and the rules they rest on.</summary>
 public class ArenaTests
 {
 	static Fighter Mine => GameState.myRobot.GetComponent<Fighter>();

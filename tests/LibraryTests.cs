@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-/// <summary>Job 7: the library calls of 001 (MLP, NeuralField, Functions).</summary>
+/// <summary>The library calls of 001 (MLP, NeuralField, Functions).</summary>
 public class LibraryTests
 {
 	static double Error(double[] output, double target) => System.Math.Abs(output[0] - target);

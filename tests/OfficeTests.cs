@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 to 3: the main menu and the office, and the rules they rest on.</summary>
+/// <summary>The main menu and the office, and the rules they rest on.</summary>
 public class OfficeTests
 {
 	[Fact]

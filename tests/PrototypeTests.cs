@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 8 to 10: the prototype arena of 002, its Test ball and ScrollableList.</summary>
+/// <summary>The prototype arena of 002, its Test ball and ScrollableList.</summary>
 public class PrototypeTests
 {
 	static Prototype::Fighter FighterNamed(string name) => Play.Find(name).GetComponent<Prototype::Fighter>();

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 6: the training arena, and the rules it rests on.</summary>
+/// <summary>The training arena, and the rules it rests on.</summary>
 public class TrainingTests
 {
 	static FighterBrain Brain => GameState.myRobot.GetComponent<FighterBrain>();
