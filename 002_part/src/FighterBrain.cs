@@ -82,7 +82,7 @@ public class FighterBrain : MonoBehaviour
 	double[] GetBrainInputs()
 	{						
 		//The vectors to all my parts 
-		Vector3 myCenterVector = new Vector3(0,0,0) - myCenter.position;
+		Vector3 myCenterVector = Vector3.zero - myCenter.position;
 		Vector3 opponentCenterVector = opponentCenter.position - myCenter.position;
 		Vector3 opponentRightVector = opponentRightHand.position - myCenter.position;
 		Vector3 opponentLeftVector = opponentLeftHand.position - myCenter.position;
